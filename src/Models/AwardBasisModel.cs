@@ -1,0 +1,10 @@
+namespace Migration.Models
+{
+    /// <summary>
+    /// Lookup entry with only an id and a name.
+    /// </summary>
+    public class AwardBasisModel : GenericIdAndNameModel<int>
+    {
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace Migration.Models
+{
+    /// <summary>
+    /// Lookup entry with only an id and a name.
+    /// </summary>
+    public class TermModel : GenericIdAndNameModel<int>
+    {
+    }
+}
