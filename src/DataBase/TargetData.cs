@@ -445,7 +445,7 @@ namespace Migration.DataBase
 
         void InsertContractMods(ProgramModel project, IDbConnection connection, int projectId)
         {
-            foreach (ProjectModel.ContractModModel contract in project.ContractMods)
+            foreach (Models.ProjectModel.ContractModModel contract in project.ContractMods)
             {
                 #region Refine Query
 

@@ -15,17 +15,14 @@ namespace Migration.Helpers
         public Arguments(string[] args)
         {
             Parameters = new Dictionary<string, string>();
-            // Splits on a leading dash pair, a leading slash, equals or colon; a leading prefix
-            // yields an empty first part.
-            Regex Splitter = new Regex(@"^-{1,2}|^/|=|:", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+            // A leading -, -- or / is taken off; the rest splits at the first equals or colon,
+            // so a value holding a further separator stays whole.
+            Regex Prefix = new Regex(@"^-{1,2}|^/", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+            Regex Splitter = new Regex(@"=|:", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             Regex Remover = new Regex(@"^['""]?(.*?)['""]?$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             foreach (string Argument in args)
             {
-                // At most three parts, so a value with a further separator stays whole.
-                string[] Parts = Splitter.Split(Argument, 3);
-                // Only one- or two-part results are stored; "-flag" splits into an empty string
-                // and "flag", so it is kept under the empty key. Three-part inputs such as "-a=b"
-                // are ignored.
+                string[] Parts = Splitter.Split(Prefix.Replace(Argument, "", 1), 2);
                 switch (Parts.Length)
                 {
                     case 1:
@@ -33,8 +30,9 @@ namespace Migration.Helpers
                         Parameters[Parts[0]] = "true";
                         break;
                     case 2:
-                        // A later repeat of the same name overwrites the earlier value.
-                        Parameters[Parts[0]] = Parts[1];
+                        // A later repeat of the same name overwrites the earlier value; surrounding
+                        // quotes are taken off.
+                        Parameters[Parts[0]] = Remover.Replace(Parts[1], "$1");
                         break;
                 }
             }
