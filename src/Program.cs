@@ -28,10 +28,10 @@ namespace Migration
 
 				var configuration = builder.Build();
 
-				// all variable determines if only the first project should be processed
+				// all variable determines if every project is processed, or only the first
 				bool all = Convert.ToBoolean(configuration["args:all"]);
 
-				// execute variable determines if projects should only be analyzed instead of being inserted in contract manager database
+				// execute variable determines if projects are inserted in contract manager database instead of only being analyzed
 				bool execute = Convert.ToBoolean(configuration["args:execute"]);
 
 
@@ -48,9 +48,8 @@ namespace Migration
 
 				#endregion Read configuration
 
-				// The flags are passed as isTestRun and isAnalysis, so the banner describes all
-				// and execute under those names.
-				ViewHelper.ShowHelp(all, execute);
+				// The banner takes the opposites: a test run unless all, an analysis unless execute.
+				ViewHelper.ShowHelp(!all, !execute);
 
 				SourceData sourceData = new SourceData(configuration);
 				TargetData targetData = new TargetData(configuration);
@@ -91,6 +90,16 @@ namespace Migration
 				}
 
 
+				// An insert run first migrates the master data that programs look up.
+				if (execute)
+				{
+					targetData.Insert(sourceData.GetLookupData());
+					targetData.InsertCountries(sourceData.GetCountries());
+					targetData.InsertAddress(sourceData.GetAddresses());
+					targetData.Insert(sourceData.GetContacts());
+					targetData.Insert(sourceData.GetUsers());
+				}
+
 				Console.WriteLine($"getting projects ...");
 				List<ProgramModel> programs2 = sourceData.GetProgramsList();
 				Console.WriteLine($"found {programs2.Count()} projects");
@@ -120,22 +129,21 @@ namespace Migration
 						p.Folder = sourceData.GetFolders(p, "");
 					// count is raised before this check, so the loop stops once the second
 					// unmigrated program has been loaded; that program is never shown or inserted.
-					if (all && count > 1)
+					if (!all && count > 1)
 					{
 						break;
 					}
 
-					// When execute is true, programs are only printed as JSON and nothing is
+					// When execute is false, programs are only printed as JSON and nothing is
 					// inserted.
-					if (execute)
+					if (!execute)
 					{
 						//just analizing projects
 						ViewHelper.ShowProgram(p);
 					}
 					else
 					{
-						// Prints Name in both places, so the id shown is the name.
-						Console.WriteLine($"inserting project id:{p.Name} name:{p.Name}");
+						Console.WriteLine($"inserting project id:{p.Id} name:{p.Name}");
 						int id = targetData.Insert(p, skipDocs, false);
 						Console.WriteLine($"inserted as project id:{id}");
 					}

@@ -712,7 +712,6 @@ namespace Migration.DataBase
                     if (ExecuteScalar<int?>($"Select id from countries where oldid={item.Id}", connection) ==
                         null)
                     {
-                        item.Name = RefineSqlString(item.Name);
                         var insertQuery =
                             "INSERT INTO [dbo].[Countries] ([Name] ,[OldId]) " +
                             $"VALUES('{item.Name}',{item.Id})";

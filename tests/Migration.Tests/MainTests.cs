@@ -1,0 +1,113 @@
+using System.Linq;
+using Xunit;
+
+namespace Migration.Tests
+{
+    public class MainTests
+    {
+        static readonly string[] Attributes =
+        {
+            "ProgramContacts", "ProgramContractTypes", "ProgramServiceOfferings", "ContractMods", "ContractModChangeMades",
+            "ProgramPlaceOfPerformances", "OptionPeriods", "TermAndConditions", "ProgramOwners", "ProgramHistories", "Orders",
+            "OrderModifications", "OrderModificationChangeMades", "OrderContractingOfficers", "OrderAccountManagers",
+            "ProgramProcurementRegulations"
+        };
+
+        [Fact]
+        public void InsertRunMigratesMasterDataProgramsDocumentsAndRelations()
+        {
+            var db = new StandIn();
+            string output = StandIn.Main(db.Config(all: true, execute: true));
+
+            Assert.Contains("1. going to process all programs", output);
+            Assert.Contains("2. going to insert programs", output);
+            Assert.Contains("inserting project id:2 name:O'Neil Logistics", output);
+            Assert.DoesNotContain("ERROR", output);
+            Assert.Equal(1, db.Count("select count(*) from Countries where Name='Côte d''Ivoire'"));
+            Assert.Equal(2, db.Count("select count(*) from Addresses"));
+            Assert.Equal(1, db.Count("select count(*) from Contacts c join Contacts company on c.Company_Id=company.Id where c.OldId=2 and company.OldId=1"));
+            Assert.Equal(3, db.Count("select count(*) from Users u join Contacts c on u.Contact_Id=c.Id"));
+            Assert.Equal(2, db.Count("select count(*) from ProgramPhaseTypes"));
+            Assert.Equal(3, db.Count("select count(*) from Programs where IsComplete='True'"));
+            Assert.Equal(1, db.Count("select count(*) from Programs p join ProgramPhaseTypes t on p.ProgramPhaseType_Id=t.Id where p.ProjId=1 and t.Name='Execution'"));
+            foreach (var table in Attributes)
+                Assert.True(db.Count($"select count(*) from {table}") > 0, table);
+            Assert.Equal(4, db.Count("select count(*) from ProgramFolders"));
+            Assert.Equal(1, db.Count("select count(*) from ProgramFolders child join ProgramFolders parent on child.ParentId=parent.Id where child.Name='Signed' and parent.Name='Contracts'"));
+            Assert.Equal(4, db.Count("select count(*) from Documents where Url like '/api/legacy?oldId=%'"));
+            Assert.Equal(1, db.Count("select count(*) from AffiliatedPrograms a join Programs p on a.Program_Id=p.Id where p.ProjId=2"));
+        }
+
+        [Fact]
+        public void RerunInsertsNothingTwice()
+        {
+            var db = new StandIn();
+            var config = db.Config(all: true, execute: true);
+            StandIn.Main(config);
+            var tables = Attributes.Concat(new[] { "Programs", "Contacts", "Users", "Countries", "Addresses", "ProgramFolders", "Documents", "AffiliatedPrograms", "ServiceOfferings" }).ToArray();
+            var before = tables.Select(t => db.Count($"select count(*) from {t}")).ToArray();
+
+            string output = StandIn.Main(config);
+
+            Assert.DoesNotContain("inserting project", output);
+            Assert.Equal(before, tables.Select(t => db.Count($"select count(*) from {t}")).ToArray());
+        }
+
+        [Fact]
+        public void DefaultRunPrintsTheFirstProgramAndInsertsNothing()
+        {
+            var db = new StandIn();
+            string output = StandIn.Main(db.Config());
+
+            Assert.Contains("1. only one program will be processed", output);
+            Assert.Contains("2. programs will NOT be inserted", output);
+            Assert.Contains("Program Id: 1", output);
+            Assert.Contains("\"Name\": \"Alpha Support Services\"", output);
+            Assert.DoesNotContain("Program Id: 2", output);
+            Assert.Equal(0, db.Count("select count(*) from Programs"));
+            Assert.Equal(0, db.Count("select count(*) from Contacts"));
+        }
+
+        [Fact]
+        public void SkipDocsInsertsNoFoldersOrDocuments()
+        {
+            var db = new StandIn();
+            StandIn.Main(db.Config(all: true, execute: true, skipDocs: true));
+
+            Assert.Equal(3, db.Count("select count(*) from Programs where IsComplete='True'"));
+            Assert.Equal(0, db.Count("select count(*) from ProgramFolders"));
+            Assert.Equal(0, db.Count("select count(*) from Documents"));
+        }
+
+        [Fact]
+        public void OnlyDocsInsertsFoldersAndDocumentsOfProgramsWithAFolder()
+        {
+            var db = new StandIn();
+            StandIn.Main(db.Config(all: true, execute: true, skipDocs: true));
+
+            string output = StandIn.Main(db.Config(onlyDocs: true));
+
+            Assert.Contains("no folder found for program 3", output);
+            Assert.Equal(4, db.Count("select count(*) from ProgramFolders"));
+            Assert.Equal(3, db.Count("select count(*) from Documents d join Programs p on d.Program_Id=p.Id where p.ProjId=1"));
+            Assert.Equal(1, db.Count("select count(*) from Documents d join Programs p on d.Program_Id=p.Id where p.ProjId=2"));
+        }
+
+        [Fact]
+        public void ErrorsAreShownAndTheRunEnds()
+        {
+            var db = new StandIn();
+            var config = db.Config(all: true, execute: true);
+            ((Newtonsoft.Json.Linq.JObject)config["source"]["selects"]).Remove("Teco");
+            string output = StandIn.Main(config);
+            Assert.Contains("ERROR Occured", output);
+            Assert.Contains("config.json does not have 'source:selects:Teco:byProgramId'", output);
+            Assert.DoesNotContain("Everything Done", output);
+
+            db.Count("drop table OptionPeriods");
+            output = StandIn.Main(db.Config(all: true, execute: true));
+            Assert.Contains("query=select id from OptionPeriods", output);
+            Assert.Contains("no such table: OptionPeriods", output);
+        }
+    }
+}
