@@ -66,9 +66,8 @@ namespace Migration.DataBase
                     {
                         // A new GUID prefix on every call keeps documents with the same name in
                         // one folder from overwriting each other, but the key differs on each run.
-                        // ParentKey set at line 51 already ends in a slash, so nested keys contain
-                        // a double slash.
-                        parenKey = !string.IsNullOrEmpty(folder.ParentKey) ? $"{folder.ParentKey}/{folder.Name}/{Guid.NewGuid()}_{doc.Name}" : $"{folder.Name}/{Guid.NewGuid()}_{doc.Name}";
+                        // ParentKey, set above, already ends in a slash.
+                        parenKey = !string.IsNullOrEmpty(folder.ParentKey) ? $"{folder.ParentKey}{folder.Name}/{Guid.NewGuid()}_{doc.Name}" : $"{folder.Name}/{Guid.NewGuid()}_{doc.Name}";
                         doc.Url = Upload(doc, parenKey);
                         // Clearing Body after a successful upload lets the content be reclaimed;
                         // on failure Body is kept and the loop goes on with the next document.
