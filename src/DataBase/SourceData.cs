@@ -180,9 +180,7 @@ namespace Migration.DataBase
             var query = Configuration["source:selects:projectRelation"];
             if (string.IsNullOrEmpty(query))
             {
-                // The message names a different key from the one read above, so it does not point
-                // to the missing setting.
-                throw new Exception("config.json does not have 'source:selects:ContractMods'");
+                throw new Exception("config.json does not have 'source:selects:projectRelation'");
             }
             return Connection.Query<AffiliatedProgramModel>(query).AsList();
         }
@@ -211,7 +209,7 @@ namespace Migration.DataBase
             var query = Configuration["source:selects:OrderModifications:byOrderId"];
             if (string.IsNullOrEmpty(query))
             {
-                throw new Exception("config.json does not have 'source:selects:ContractMods:byProgramId'");
+                throw new Exception("config.json does not have 'source:selects:OrderModifications:byOrderId'");
             }
             var sql = string.Format(query, orderId);
             var mods = Connection.Query<OrderModificationModel>(sql).AsList();

@@ -301,7 +301,7 @@ namespace Migration.DataBase
                 string query = $"select id from ProgramOwners where  program_id={programId} and User_Id={userId} and ProgramRole_Id={roleId}";
                 if (ExecuteScalar<int?>(query, connection).HasValue) continue;
                 var insertQuery = "INSERT INTO [dbo].[ProgramOwners] ([User_Id] ,[Program_Id] ,[ProgramRole_Id] ,[AssignedOn] ,[UnAssignedOn] ,[IsActive]) VALUES " +
-                                  $"({userId},{programId},{roleId},'{owner.AssignedOn}','{owner.UnAssignedOn}','{owner.UnAssignedOn.HasValue}')";
+                                  $"({userId},{programId},{roleId},'{owner.AssignedOn}','{owner.UnAssignedOn}','{!owner.UnAssignedOn.HasValue}')";
                 insertQuery = RefineQuery(insertQuery);
                 ExcecuteQuery(insertQuery, connection);
 
@@ -845,7 +845,7 @@ namespace Migration.DataBase
                 {
                     int? paymentId = GetContactId(order.PaymentOffice, connection);
                     int? contractAdmin = GetContactId(order.ContractAdmin, connection);
-                    int? contractAdminBack = GetContactId(order.ContractAdmin, connection);
+                    int? contractAdminBack = GetContactId(order.ContractAdminBackup, connection);
                     int? customerId = GetContactId(order.Customer, connection);
                     string orderTypeQuery = $"select * from ordertypes where name='{order.OrderType}'";
                     string orderTypeId = ExecuteScalar<string>(orderTypeQuery, connection);

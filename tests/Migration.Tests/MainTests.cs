@@ -1,4 +1,5 @@
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Migration.Tests
@@ -36,6 +37,9 @@ namespace Migration.Tests
             Assert.Equal(1, db.Count("select count(*) from ProgramFolders child join ProgramFolders parent on child.ParentId=parent.Id where child.Name='Signed' and parent.Name='Contracts'"));
             Assert.Equal(4, db.Count("select count(*) from Documents where Url like '/api/legacy?oldId=%'"));
             Assert.Equal(1, db.Count("select count(*) from AffiliatedPrograms a join Programs p on a.Program_Id=p.Id where p.ProjId=2"));
+            Assert.Equal(1, db.Count("select count(*) from Orders o join Contacts a on o.ContractAdmin_Id=a.Id join Contacts b on o.ContractAdminBackup_Id=b.Id where a.OldId=2 and b.OldId=3"));
+            Assert.Equal(2, db.Count("select count(*) from ProgramOwners where UnAssignedOn is null and IsActive='True'"));
+            Assert.Equal(1, db.Count("select count(*) from ProgramOwners where UnAssignedOn is not null and IsActive='False'"));
         }
 
         [Fact]
@@ -97,17 +101,22 @@ namespace Migration.Tests
         public void ErrorsAreShownAndTheRunEnds()
         {
             var db = new StandIn();
-            var config = db.Config(all: true, execute: true);
-            ((Newtonsoft.Json.Linq.JObject)config["source"]["selects"]).Remove("Teco");
-            string output = StandIn.Main(config);
-            Assert.Contains("ERROR Occured", output);
-            Assert.Contains("config.json does not have 'source:selects:Teco:byProgramId'", output);
-            Assert.DoesNotContain("Everything Done", output);
+            // Each key is read before the next one in the run, which goes on further every time.
+            foreach (var key in new[] { "Teco:byProgramId", "OrderModifications:byOrderId", "projectRelation" })
+            {
+                var config = db.Config(all: true, execute: true);
+                var selects = (JObject)config["source"]["selects"];
+                (key.Contains(":") ? (JObject)selects[key.Split(':')[0]] : selects).Remove(key.Split(':').Last());
+                string message = StandIn.Main(config);
+                Assert.Contains("ERROR Occured", message);
+                Assert.Contains($"config.json does not have 'source:selects:{key}'", message);
+                Assert.DoesNotContain("Everything Done", message);
+            }
 
-            db.Count("drop table OptionPeriods");
-            output = StandIn.Main(db.Config(all: true, execute: true));
-            Assert.Contains("query=select id from OptionPeriods", output);
-            Assert.Contains("no such table: OptionPeriods", output);
+            db.Count("drop table Countries");
+            string output = StandIn.Main(db.Config(all: true, execute: true));
+            Assert.Contains("query=Select id from countries where oldid=1", output);
+            Assert.Contains("no such table: countries", output);
         }
     }
 }
