@@ -73,6 +73,21 @@ namespace Migration.Tests
         }
 
         [Fact]
+        public void TrialRunInsertsOnlyTheFirstProgramNotYetMigrated()
+        {
+            var db = new StandIn();
+            var config = db.Config(execute: true);
+
+            Assert.Contains("inserting project id:1 name:Alpha Support Services", StandIn.Main(config));
+            Assert.Equal(1, db.Count("select count(*) from Programs"));
+
+            string output = StandIn.Main(config);
+            Assert.Contains("inserting project id:2 ", output);
+            Assert.DoesNotContain("inserting project id:3 ", output);
+            Assert.Equal(2, db.Count("select count(*) from Programs where IsComplete='True'"));
+        }
+
+        [Fact]
         public void SkipDocsInsertsNoFoldersOrDocuments()
         {
             var db = new StandIn();
