@@ -363,6 +363,8 @@ class Session
         catch (InvalidOperationException) { return ""; }
     }
 
+    // SQLite reports a column without a declared type by its first value, and a null as BLOB: such
+    // columns, and values that do not fit the declared type, are typed by all their values.
     static char Kind(string declared, List<object> values)
     {
         char kind =
@@ -372,29 +374,33 @@ class Session
             declared.Contains("INT") ? 'i' :
             declared.Contains("REAL") || declared.Contains("FLOA") || declared.Contains("DOUB") ? 'f' :
             declared.Contains("CHAR") || declared.Contains("TEXT") || declared.Contains("CLOB") ? 's' :
-            declared.Contains("BLOB") || declared.Contains("BINARY") ? 'x' :
-            values.Count == 0 ? 's' :
+            declared.Contains("BINARY") ? 'x' : ' ';
+        if (kind != ' ' && values.All(v => Fits(kind, v))) return kind;
+        return values.Count == 0 ? 's' :
             values.All(v => v is long) ? 'i' :
             values.All(v => v is long || v is double) ? 'f' :
             values.All(v => v is byte[]) ? 'x' : 's';
+    }
+
+    static bool Fits(char kind, object v)
+    {
         try
         {
-            foreach (var v in values)
-                switch (kind)
-                {
-                    case 'i': if (v is not long) return 's'; break;
-                    case 'f': Convert.ToDouble(v, System.Globalization.CultureInfo.InvariantCulture); break;
-                    case 'b': ToBit(v); break;
-                    case 'd': ToDecimal(v); break;
-                    case 't': ToDate(v); break;
-                    case 'x': if (v is not byte[]) return 's'; break;
-                }
+            switch (kind)
+            {
+                case 'i': return v is long;
+                case 'f': return v is long || v is double;
+                case 'b': ToBit(v); return true;
+                case 'd': ToDecimal(v); return true;
+                case 't': ToDate(v); return true;
+                case 'x': return v is byte[];
+                default: return true;
+            }
         }
         catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException)
         {
-            return 's';
+            return false;
         }
-        return kind;
     }
 
     static bool ToBit(object v) => v is string s ? s == "1" || s != "0" && bool.Parse(s) : Convert.ToDouble(v) != 0;
