@@ -24,7 +24,7 @@ namespace Migration.Tests
             return builder.Build();
         }
 
-        static string BucketUrl => $"{Config()["s3bucket:RootUrl"]}/{Config()["s3bucket:BucketName"]}/";
+        static readonly string BucketUrl = $"{Config()["s3bucket:RootUrl"]}/{Config()["s3bucket:BucketName"]}/";
 
         static byte[] Get(string url) => new WebClient().DownloadData(url);
 
