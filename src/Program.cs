@@ -149,10 +149,11 @@ namespace Migration
 					}
 
 				}
-				// Relations are read and inserted after the loop in every run that reaches it,
-				// including analysis runs where no program was inserted.
+				// Relations are read after the loop in every run that reaches it, and inserted only
+				// when execute is set.
 				var affiliated = sourceData.GetProjRelations();
-				targetData.Insert(affiliated);
+				if (execute)
+					targetData.Insert(affiliated);
 
 				Console.WriteLine("Everything Done......");
 			}

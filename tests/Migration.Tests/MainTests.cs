@@ -70,6 +70,11 @@ namespace Migration.Tests
             Assert.DoesNotContain("Program Id: 2", output);
             Assert.Equal(0, db.Count("select count(*) from Programs"));
             Assert.Equal(0, db.Count("select count(*) from Contacts"));
+
+            // Nor are relations, even between programs that the target holds.
+            db.Count("insert into AffiliationTypes (Name) values ('Follow-on'); insert into Programs (Name, ProjId, IsComplete) values ('Alpha', 1, 'False'), ('Beta', 2, 'False')");
+            Assert.Contains("Program Id: 1", StandIn.Main(db.Config()));
+            Assert.Equal(0, db.Count("select count(*) from AffiliatedPrograms"));
         }
 
         [Fact]
