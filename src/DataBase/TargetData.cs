@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Dapper;
 using Migration.Helpers;
 using Microsoft.Extensions.Configuration;
@@ -168,12 +169,11 @@ namespace Migration.DataBase
 
         string RefineQuery(string query)
         {
-            query = query.Replace("(''", "(null");
+            // Only a whole empty literal becomes null, so text that starts with a quote stays.
+            query = Regex.Replace(query, @"\(''(?=[,)])", "(null");
             query = query.Replace("( ,", "(null,");
             query = query.Replace("(,", "(null,");
-            query = query.Replace("null'", "'");
-            query = query.Replace("'null", "'");
-            query = query.Replace(",''", ",null");
+            query = Regex.Replace(query, @",''(?=[,)])", ",null");
             while (query.Contains(",,") || query.Contains(",)"))
             {
                 query = query.Replace(",,", ",null,");
@@ -188,6 +188,7 @@ namespace Migration.DataBase
             foreach (ProgramContactModel contact in program.Contacts)
             {
                 int? contactId = GetContactId(contact.ContactKey, connection);
+                if (contactId == null) continue;
                 int contactTypeId = GetContactType(contact.ContactType, connection);
                 var query = $"select id from ProgramContacts where program_id={programId} and Contact_Id={contactId}  and ContactType_Id={contactTypeId}";
                 if (ExecuteScalar<int?>(query, connection) == null)
@@ -296,7 +297,7 @@ namespace Migration.DataBase
             foreach (ProgramOwnerModel owner in project.Owners)
             {
                 string userId = GetUserIdByUniqKey(owner.UserUniqKey, connection);
-                if (userId == null) { using (StreamWriter writer = new StreamWriter(logfile, true)) { writer.WriteLine($"User not found inserting project owners projid={project.Id},userid={owner.UserUniqKey}"); } }
+                if (userId == null) { using (StreamWriter writer = new StreamWriter(logfile, true)) { writer.WriteLine($"User not found inserting project owners projid={project.Id},userid={owner.UserUniqKey}"); } continue; }
                 int roleId = ExecuteScalar<int>("select id from ProgramRoles where name=@name", new { name = owner.Role }, connection);
                 string query = $"select id from ProgramOwners where  program_id={programId} and User_Id={userId} and ProgramRole_Id={roleId}";
                 if (ExecuteScalar<int?>(query, connection).HasValue) continue;
@@ -474,6 +475,7 @@ namespace Migration.DataBase
                     foreach (ChangeMadeModel change in contract.ChangeMades)
                     {
                         int? changemadeId = ExecuteScalar<int?>("select id from changemades where name=@name", new { name = change.Name }, connection);
+                        if (changemadeId == null) continue;
                         var exits = ExecuteScalar<int?>($"select ContractMods_Id from ContractModChangeMades where ContractMods_Id={contractmodId} and ChangeMades_Id={changemadeId}", connection);
                         if (exits == null)
                             ExcecuteQuery($"Insert into ContractModChangeMades(ContractMods_Id,ChangeMades_Id) values({contractmodId},{changemadeId})", connection);
@@ -815,7 +817,7 @@ namespace Migration.DataBase
             if (id == 0)
             {
                 string query =
-                    $"Insert into usertypes(name,Haswritepermission) values('{name}','{name == "legal"}');SELECT CAST(SCOPE_IDENTITY() as int)";
+                    $"Insert into usertypes(name,Haswritepermission) values('{name}','{string.Equals(name, "legal", StringComparison.OrdinalIgnoreCase)}');SELECT CAST(SCOPE_IDENTITY() as int)";
                 query = RefineQuery(query);
                 id = connection.Query<int>(query).SingleOrDefault();
             }
@@ -912,6 +914,7 @@ namespace Migration.DataBase
                     foreach (ChangeMadeModel change in modification.ChangeMades)
                     {
                         int changamadeId = ExecuteScalar<int>("select id from changemades where name=@name", new { name = change.Name }, connection);
+                        if (changamadeId == 0) continue;
                         int? exits = ExecuteScalar<int?>($"select OrderModifications_Id from OrderModificationChangeMades where OrderModifications_Id={Id} and ChangeMades_Id={changamadeId}", connection);
                         if (exits == null)
                             connection.Execute($"Insert into OrderModificationChangeMades(OrderModifications_Id,ChangeMades_Id) values({Id},{changamadeId})");

@@ -1,4 +1,6 @@
+using System.Data.SqlClient;
 using System.Linq;
+using Dapper;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -18,6 +20,12 @@ namespace Migration.Tests
         public void InsertRunMigratesMasterDataProgramsDocumentsAndRelations()
         {
             var db = new StandIn();
+            // An owner, a contact and changes whose user, contact or name the target does not have are skipped.
+            using (var source = new SqlConnection(db.Source))
+                source.Execute("INSERT INTO ProgramOwners (ProgramId, UserUniqKey, Role) VALUES (3, '9', 'Program Manager');" +
+                    "INSERT INTO ProgramContacts (ProgramId, ContactType, ContactKey) VALUES (3, 'Customer', 9);" +
+                    "INSERT INTO ContractModChanges (ContractModId, Name) VALUES (1, 'Unknown');" +
+                    "INSERT INTO OrderModificationChanges (OrderModificationId, Name) VALUES (1, 'Unknown')");
             string output = StandIn.Main(db.Config(all: true, execute: true));
 
             Assert.Contains("1. going to process all programs", output);
@@ -28,11 +36,13 @@ namespace Migration.Tests
             Assert.Equal(2, db.Count("select count(*) from Addresses"));
             Assert.Equal(1, db.Count("select count(*) from Contacts c join Contacts company on c.Company_Id=company.Id where c.OldId=2 and company.OldId=1"));
             Assert.Equal(3, db.Count("select count(*) from Users u join Contacts c on u.Contact_Id=c.Id"));
+            Assert.Equal(1, db.Count("select count(*) from UserTypes where Name='Legal' and HasWritePermission='True'"));
             Assert.Equal(2, db.Count("select count(*) from ProgramPhaseTypes"));
             Assert.Equal(3, db.Count("select count(*) from Programs where IsComplete='True'"));
             Assert.Equal(1, db.Count("select count(*) from Programs p join ProgramPhaseTypes t on p.ProgramPhaseType_Id=t.Id where p.ProjId=1 and t.Name='Execution'"));
             foreach (var table in Attributes)
                 Assert.True(db.Count($"select count(*) from {table}") > 0, table);
+            Assert.Equal(0, db.Count("select count(*) from OrderModificationChangeMades where ChangeMades_Id not in (select Id from ChangeMades)"));
             Assert.Equal(4, db.Count("select count(*) from ProgramFolders"));
             Assert.Equal(1, db.Count("select count(*) from ProgramFolders child join ProgramFolders parent on child.ParentId=parent.Id where child.Name='Signed' and parent.Name='Contracts'"));
             Assert.Equal(4, db.Count("select count(*) from Documents where Url like '/api/legacy?oldId=%'"));
