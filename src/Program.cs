@@ -101,14 +101,14 @@ namespace Migration
 				}
 
 				Console.WriteLine($"getting projects ...");
-				List<ProgramModel> programs2 = sourceData.GetProgramsList();
-				Console.WriteLine($"found {programs2.Count()} projects");
+				List<ProgramModel> sourcePrograms = sourceData.GetProgramsList();
+				Console.WriteLine($"found {sourcePrograms.Count()} projects");
 				int count = 0;
 
 				// Programs whose id is already recorded in the target are left out, so a rerun
 				// does not insert them again.
 				IList<int> olds = targetData.GetOldProgramIds();
-				foreach (ProgramModel p in programs2.Where(p => !olds.Contains(p.Id)))
+				foreach (ProgramModel p in sourcePrograms.Where(p => !olds.Contains(p.Id)))
 				{
 					count++;
 					// Contacts use the special attribute query; every other attribute list goes

@@ -364,13 +364,13 @@ namespace Migration.DataBase
                     var id = ExecuteScalar<int?>(query, new { name = contract.Name }, connection);
                     if (id != 0 && id != null)
                     {
-                        var query2 = $"Select Programs_Id from ProgramContractTypes where Programs_Id={newId} and ContractTypes_Id={id}";
-                        var exists = ExecuteScalar<int?>(query2, connection);
+                        var existsQuery = $"Select Programs_Id from ProgramContractTypes where Programs_Id={newId} and ContractTypes_Id={id}";
+                        var exists = ExecuteScalar<int?>(existsQuery, connection);
                         if (exists == null)
                         {
-                            var query3 = $"insert into ProgramContractTypes (Programs_Id,ContractTypes_Id) values ({newId},{id})";
-                            query3 = RefineQuery(query3);
-                            ExcecuteQuery(query3, connection);
+                            var insertQuery = $"insert into ProgramContractTypes (Programs_Id,ContractTypes_Id) values ({newId},{id})";
+                            insertQuery = RefineQuery(insertQuery);
+                            ExcecuteQuery(insertQuery, connection);
                         }
                     }
                 }
@@ -391,9 +391,9 @@ namespace Migration.DataBase
                         var exists = ExecuteScalar<int?>(query, connection);
                         if (exists == null)
                         {
-                            string query3 = $"insert into ProgramPlaceOfPerformances (Programs_Id,PerformancePlaces_Id) values ({newId},{id})";
-                            query3 = RefineQuery(query3);
-                            ExcecuteQuery(query3, connection);
+                            string insertQuery = $"insert into ProgramPlaceOfPerformances (Programs_Id,PerformancePlaces_Id) values ({newId},{id})";
+                            insertQuery = RefineQuery(insertQuery);
+                            ExcecuteQuery(insertQuery, connection);
                         }
                     }
                 }
@@ -415,9 +415,9 @@ namespace Migration.DataBase
                         var exists = ExecuteScalar<int?>(query, connection);
                         if (exists == null)
                         {
-                            string query3 = $"insert into ProgramProcurementRegulations (Program_Id,Regulation_Id,notes) values ({newId},{id},'{regulation.Notes}')";
-                            query3 = RefineQuery(query3);
-                            ExcecuteQuery(query3, connection);
+                            string insertQuery = $"insert into ProgramProcurementRegulations (Program_Id,Regulation_Id,notes) values ({newId},{id},'{regulation.Notes}')";
+                            insertQuery = RefineQuery(insertQuery);
+                            ExcecuteQuery(insertQuery, connection);
                         }
                     }
                 }
@@ -436,9 +436,9 @@ namespace Migration.DataBase
                     var exists = ExecuteScalar<int?>(query, connection);
                     if (exists == null)
                     {
-                        string query3 = $"insert into ProgramServiceOfferings (Programs_Id,ServiceOfferings_Id) values ({newId},{id})";
-                        query3 = RefineQuery(query3);
-                        ExcecuteQuery(query3, connection);
+                        string insertQuery = $"insert into ProgramServiceOfferings (Programs_Id,ServiceOfferings_Id) values ({newId},{id})";
+                        insertQuery = RefineQuery(insertQuery);
+                        ExcecuteQuery(insertQuery, connection);
                     }
                 }
             }
