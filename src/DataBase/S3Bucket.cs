@@ -48,9 +48,7 @@ namespace Migration.DataBase
 
         public void Create(ProgramFolderModel folder)
         {
-            // Interpolation never yields null, so the fallback never applies; a null ParentKey
-            // already becomes an empty string here.
-            var parenKey = $"{folder.ParentKey}" ?? "";
+            var parenKey = folder.ParentKey ?? "";
             if (folder.Folders != null)
                 foreach (var item in folder.Folders)
                 {

@@ -361,7 +361,7 @@ namespace Migration.DataBase
             var list = new List<TModel>();
             // The setting must be a configuration array whose items are query templates; each is
             // run with the program id as {0}.
-            var items = ((IConfiguration)Configuration.GetSection($"source:selects:{attributeName}:byProgramId")).GetChildren().AsList();
+            var items = Configuration.GetSection($"source:selects:{attributeName}:byProgramId").GetChildren().AsList();
             if (items.Count == 0)
             {
                 throw new Exception($"config.json does not have items in array 'source:selects:{attributeName}:byProgramId'");

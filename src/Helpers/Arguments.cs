@@ -63,7 +63,7 @@ namespace Migration.Helpers
         {
             if (!Parameters.ContainsKey(param)) { return defaultValue; }
             string value = Parameters[param];
-            return Convert.ToInt32(value); ;
+            return Convert.ToInt32(value);
         }
     }
 }
