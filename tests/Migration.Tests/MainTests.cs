@@ -82,7 +82,8 @@ namespace Migration.Tests
             Assert.Equal(0, db.Count("select count(*) from Contacts"));
 
             // Nor are relations, even between programs that the target holds.
-            db.Count("insert into AffiliationTypes (Name) values ('Follow-on'); insert into Programs (Name, ProjId, IsComplete) values ('Alpha', 1, 'False'), ('Beta', 2, 'False')");
+            using (var target = new SqlConnection(db.Target))
+                target.Execute("insert into AffiliationTypes (Name) values ('Follow-on'); insert into Programs (Name, ProjId, IsComplete) values ('Alpha', 1, 'False'), ('Beta', 2, 'False')");
             Assert.Contains("Program Id: 1", StandIn.Main(db.Config()));
             Assert.Equal(0, db.Count("select count(*) from AffiliatedPrograms"));
         }
